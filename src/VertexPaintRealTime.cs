@@ -296,8 +296,7 @@ public class VertexPaintRealTime : MonoBehaviour {
 		}
 	}
 	/// <summary>
-	/// Moves forward and reapplies the next stored step. Nothing in the shown key handling calls
-	/// it, because Ctrl+Y has an empty body.
+	/// Moves forward and reapplies the next stored step. EventChecking calls it on Ctrl+Y.
 	/// </summary>
 	private void PerformRedo() {
 		if (undoCurrentStep < undoColors.Count-1) {
@@ -1468,8 +1467,8 @@ public class VertexPaintRealTime : MonoBehaviour {
 			if ( e.type == EventType.KeyDown && e.keyCode == KeyCode.Z )
 				PerformUndo();
 
-			if ( e.type == EventType.KeyDown && e.keyCode == KeyCode.Y ) {
-			}
+			if ( e.type == EventType.KeyDown && e.keyCode == KeyCode.Y )
+				PerformRedo();
 		}
 	}
 
