@@ -168,11 +168,10 @@ namespace UnityEngine {
 			foreach (var g in Engine.Scene) {
 				var collider = g.GetComponent<MeshCollider>();
 				if (collider?.sharedMesh == null) continue;
-				Vector3[] v = collider.sharedMesh.vertices;
+				Vector3[] v = collider.sharedMesh.vertices.Select(g.transform.TransformPoint).ToArray();
 				int[] t = collider.sharedMesh.triangles;
 				for (int i = 0; i + 2 < t.Length; i += 3) {
-					Vector3 a = g.transform.TransformPoint(v[t[i]]);
-					Vector3 e1 = g.transform.TransformPoint(v[t[i + 1]]) - a, e2 = g.transform.TransformPoint(v[t[i + 2]]) - a;
+					Vector3 a = v[t[i]], e1 = v[t[i + 1]] - a, e2 = v[t[i + 2]] - a;
 					Vector3 p = Vector3.Cross(ray.direction, e2);
 					float det = Vector3.Dot(e1, p);
 					if (det > -1e-8f && det < 1e-8f) continue;
