@@ -391,7 +391,7 @@ public class VertexPaintRealTime : MonoBehaviour {
 		
 		overlayAlpha = .5f;
 		
-		oldMat = m.renderer.sharedMaterial;
+		oldMat = new Material(m.renderer.sharedMaterial);
 		tiling = 4;
 		
 		// ClearFlowMap must run after m is assigned, and before ToggleTiling clones the object, so
@@ -775,8 +775,6 @@ public class VertexPaintRealTime : MonoBehaviour {
 						PaintVertices(hitPoint, norm, strength, radius);
 						
 
-						// Unlike the drag path above, the airbrush path repaints only the four
-						// edge copies and not the corner ones.
 						if (tilingDisplay) {
 							if (hitPoint.x < radius-50)
 								PaintVertices(hitPoint + Vector3.right*100, norm, strength, radius);
@@ -786,6 +784,14 @@ public class VertexPaintRealTime : MonoBehaviour {
 								PaintVertices(hitPoint + Vector3.forward*100, norm, strength, radius);
 							if (hitPoint.z > 50-radius)
 								PaintVertices(hitPoint - Vector3.forward*100, norm, strength, radius);
+							if (hitPoint.x < radius-50 && hitPoint.z < radius-50)
+								PaintVertices(hitPoint + Vector3.right*100 + Vector3.forward*100, norm, strength, radius);
+							if (hitPoint.x > 50-radius && hitPoint.z < radius-50)
+								PaintVertices(hitPoint - Vector3.right*100 + Vector3.forward*100, norm, strength, radius);
+							if (hitPoint.x < radius-50 && hitPoint.z > 50-radius)
+								PaintVertices(hitPoint + Vector3.right*100 - Vector3.forward*100, norm, strength, radius);
+							if (hitPoint.x > 50-radius && hitPoint.z > 50-radius)
+								PaintVertices(hitPoint - Vector3.right*100 - Vector3.forward*100, norm, strength, radius);
 						
 						}
 						timer = Time.time;
@@ -836,8 +842,9 @@ public class VertexPaintRealTime : MonoBehaviour {
 		}
 	}
 
-	// Put back the original texture
+	// Put back the original shader and texture
 	void OnDisable() {
+		m.renderer.sharedMaterial.shader = oldMat.shader;
 		m.renderer.sharedMaterial.mainTexture = oldMat.mainTexture;
 	}
 	
@@ -933,6 +940,8 @@ public class VertexPaintRealTime : MonoBehaviour {
 	}
 	
 	private Texture2D LoadUserTexture(string texPath) {
+		if (!File.Exists(texPath))
+			return null;
 	 	byte[] fileData = File.ReadAllBytes(texPath);
 	    Texture2D texLoaded = new Texture2D(4, 4);
 	    texLoaded.LoadImage(fileData);
@@ -1021,6 +1030,7 @@ public class VertexPaintRealTime : MonoBehaviour {
 			}
 			
 			m.sharedMesh.colors = bakedFlow;
+			Destroy(mapLoaded);
 		}
 	}
 	
@@ -1232,10 +1242,9 @@ public class VertexPaintRealTime : MonoBehaviour {
 		if (GUILayout.Button("?", GUILayout.Width(32), GUILayout.Height(32))) {
 			   string helpManualPath = path;
 			   // The first replace strips the last path segment, and the second appends readme.txt
-			   // after the final '/'. This assumes forward slashes, but the default path from
-			   // Awake uses backslashes.
-			   helpManualPath = Regex.Replace(helpManualPath, "[^/]*$", string.Empty);
-			   helpManualPath = Regex.Replace(helpManualPath, "[^/]*$", "readme.txt");
+			   // after the final slash or backslash (the default path from Awake uses backslashes).
+			   helpManualPath = Regex.Replace(helpManualPath, @"[^/\\]*$", string.Empty);
+			   helpManualPath = Regex.Replace(helpManualPath, @"[^/\\]*$", "readme.txt");
 			   Application.OpenURL(helpManualPath);
 			   Debug.Log(helpManualPath);
 			
@@ -1450,6 +1459,8 @@ public class VertexPaintRealTime : MonoBehaviour {
 				// Made linear falloff
 				radius+=(((mouseDelta.y/Screen.height)+(mouseDelta.x/Screen.width)))*radius*brushSizeMod;
 			}
+			// mouseDelta is per frame and OnGUI runs for several events a frame, so apply it once
+			mouseDelta = Vector2.zero;
   		} else {
   			mousePos = new Vector3(Input.mousePosition.x, Input.mousePosition.y, 0);
   		}

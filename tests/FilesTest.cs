@@ -98,7 +98,8 @@ public class FilesTest : SceneTest {
 		Assert.Equal(16, plane.GetFloat("_Tiling"));
 
 		Set("Custom Texture Path:", Dir + "/none.png");
-		Assert.Contains("FileNotFoundException", Click("Load Custom Tiling Texture"));
+		Assert.Equal("", Click("Load Custom Tiling Texture"));
+		Assert.Equal(8, plane.mainTexture.width);
 		Do("wait 1");
 		Assert.Equal("Button ?", GUILayout.last.Last());
 	}

@@ -74,7 +74,7 @@ public class PaintTest : SceneTest {
 
 	[Fact]
 	public void Radius_follows_key_a_the_middle_button_and_its_slider_within_its_limits() {
-		Do(Pointer(0, 0), "down A", "mouse 2000 2000", "up A", "wait 1");
+		Do(Pointer(0, 0), "down A", "mouse 3000 3000", "up A", "wait 1");
 		Assert.Contains("Label Radius (Key A / MMB) : 50.00", GUILayout.last);
 		Assert.Equal(Vector3.one * 100, Find("Cursor").localScale);
 
@@ -92,7 +92,7 @@ public class PaintTest : SceneTest {
 		Do(Pointer(0, 0), "scroll 2");
 		Assert.Contains("Label Strength (Key S/Scroll) : 31%", GUILayout.last);
 
-		Do("down S", "mouse 1000 360", "up S");
+		Do("down S", "mouse 1120 360", "up S");
 		Assert.Contains("Label Strength (Key S/Scroll) : 50%", GUILayout.last);
 
 		Do("down Mouse1", "mouse 0 0", "up Mouse1");

@@ -115,6 +115,10 @@ namespace UnityEngine {
 		public readonly Dictionary<string, Vector3> vectors = new Dictionary<string, Vector3>();
 
 		public Material(Shader shader) { this.shader = shader; }
+		public Material(Material source) {
+			shader = source.shader; mainTexture = source.mainTexture; color = source.color;
+			floats = new Dictionary<string, float>(source.floats); vectors = new Dictionary<string, Vector3>(source.vectors);
+		}
 		public float GetFloat(string property) => floats.TryGetValue(property, out var f) ? f : 0;
 		public void SetFloat(string property, float value) => floats[property] = value;
 		public void SetVector(string property, Vector3 value) => vectors[property] = value;
