@@ -823,7 +823,7 @@ public class VertexPaintRealTime : MonoBehaviour {
 		// (useful for tiling textures)
 		// (UVs face forwards, flowmap faces in -z) 
 		if (m.renderer.sharedMaterial.GetFloat("_Tiling") != tiling)
-			m.renderer.sharedMaterial.SetFloat("_Tiling", (float)tiling);
+			m.renderer.sharedMaterial.SetFloat("_Tiling", tiling);
 		
 		// Optimization
 		if (!previewVertexColors && !bake) {
@@ -853,7 +853,7 @@ public class VertexPaintRealTime : MonoBehaviour {
 			radius = Mathf.Clamp(radius, minBrushRadius, maxBrushRadius);
 			// Keeps the undo index valid if undoMaxSteps changes.
 			undoCurrentStep = Mathf.Clamp(undoCurrentStep, -1, undoMaxSteps-1);
-			tiling = (int) Mathf.Clamp((float)tiling, 1f, 16f);
+			tiling = (int) Mathf.Clamp(tiling, 1f, 16f);
 	}
 		
 	/// <summary>
@@ -1094,9 +1094,7 @@ public class VertexPaintRealTime : MonoBehaviour {
 		falloff = FalloffPresets.Soft;
 		
 		// Create and return new flow
-		string newFlow = "Clear flow map (flood fill)";
-		
-		if(GUILayout.Button(newFlow,GUILayout.Height(40))) {
+		if(GUILayout.Button("Clear flow map (flood fill)",GUILayout.Height(40))) {
 			RegisterUndo();
 			ClearFlowMap();
 		}
@@ -1306,7 +1304,6 @@ public class VertexPaintRealTime : MonoBehaviour {
 	/// </summary>
 	private void PaintVertices(Vector3 pos, Vector3 n, float strength, float brushRadius) {
 		Vector3[] v = m.mesh.vertices;
-		Vector3[] normal = m.mesh.normals;
 		Color[] flow = m.sharedMesh.colors;
 		
 		float sqrR = brushRadius*brushRadius;
@@ -1314,7 +1311,6 @@ public class VertexPaintRealTime : MonoBehaviour {
 		for (int i=0;i<v.Length;i++) {
 			
 			Vector3 hitPoint = m.transform.TransformPoint(v[i]);
-			Vector3 norm = m.transform.TransformDirection(normal[i]);
 			
 			float sqrMag = (hitPoint - pos).sqrMagnitude;
 
@@ -1401,7 +1397,7 @@ public class VertexPaintRealTime : MonoBehaviour {
 		}
 
 		m.sharedMesh.colors = flow;	
-		// lastPos is written here and on mouse-down, but nothing shown reads it.
+		// lastPos is written here and on mouse-down, but nothing reads it.
 		lastPos = pos;
 	}
 	
