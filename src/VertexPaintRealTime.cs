@@ -1271,7 +1271,7 @@ public class VertexPaintRealTime : MonoBehaviour {
 		GL.Begin( GL.LINES );
 		
 		for ( int i = 0 ; i < v.Length ; i+=2 ) {
-			Vector3 hitPoint = m.transform.TransformPoint(v[i]);
+			Vector3 vertexPos = m.transform.TransformPoint(v[i]);
 			Vector3 norm = m.transform.TransformDirection(n[i]);
 			
 			// Decodes color to direction, so (.5,.5) gives zero and (1,.5) gives +X.
@@ -1284,8 +1284,8 @@ public class VertexPaintRealTime : MonoBehaviour {
 			
 		
 			GL.Color( new Color(1, 1, 1, .25f) );
-			GL.Vertex( hitPoint );
-			GL.Vertex( hitPoint + norm );
+			GL.Vertex( vertexPos );
+			GL.Vertex( vertexPos + norm );
 		}
 		
 		GL.End();
@@ -1310,9 +1310,9 @@ public class VertexPaintRealTime : MonoBehaviour {
 		
 		for (int i=0;i<v.Length;i++) {
 			
-			Vector3 hitPoint = m.transform.TransformPoint(v[i]);
+			Vector3 vertexPos = m.transform.TransformPoint(v[i]);
 			
-			float sqrMag = (hitPoint - pos).sqrMagnitude;
+			float sqrMag = (vertexPos - pos).sqrMagnitude;
 
 			if (sqrMag <= sqrR) {
 				
@@ -1357,9 +1357,9 @@ public class VertexPaintRealTime : MonoBehaviour {
 							// Shift (pinch) points the vector toward the brush centre, otherwise
 							// away from it. Dividing by the radius keeps its length within 0..1
 							// inside the brush.
-							newFlow = (pos-hitPoint)/brushRadius;
+							newFlow = (pos-vertexPos)/brushRadius;
 						} else {
-							newFlow = (hitPoint-pos)/brushRadius;
+							newFlow = (vertexPos-pos)/brushRadius;
 						}
 						
 						// This is a cosine bell, 1 at the centre and 0 at the rim, doubled and
@@ -1377,9 +1377,9 @@ public class VertexPaintRealTime : MonoBehaviour {
 					
 					case brushes.Vortex:
 						if (pinch) {
-							newFlow = (pos-hitPoint)/brushRadius;
+							newFlow = (pos-vertexPos)/brushRadius;
 						} else {
-							newFlow = (hitPoint-pos)/brushRadius;
+							newFlow = (vertexPos-pos)/brushRadius;
 						}
 						
 						newFlow *= (Mathf.Cos((dist/brushRadius)*Mathf.PI)*.5f+.5f)*2*strength;
